@@ -25,6 +25,11 @@ public static class CADData {
 
     }
     public static void SaveLogs(string message, bool debug = false, bool error = false) {
+        File.AppendAllText(LogFilePath, message + "\n");
+        if (debug)
+            Debug.Log(message);
+        if (error)
+            File.WriteAllText(ErrFilePath, message);
     }
 
 

@@ -17,10 +17,10 @@ public class CADLogic : MonoBehaviour {
         CADVariables._3D_operations = new CADOperations();
         CADVariables._2D_operations = new CADOperations();
         CADVariables.root = CADVariables.ggm.LoadCADCabinet(json_data);
-        CADVariables.rootCopy = Instantiate(CADVariables.root.gameObject);
         CADVariables.wbNow = 0;
         CADData.SaveLogs("All WB Loaded", true);
         CADVariables.AllWBS = CADVariables.GetWbs(CADVariables.root);
+        CADVariables.rootCopy = Instantiate(CADVariables.root.gameObject);
         CADVariables.total = CADVariables.AllWBS.Count;
         _3D_Logic = gameObject.AddComponent<CAD_3D_Logic>();
         _2D_Logic = gameObject.AddComponent<CAD_2D_Logic>();

@@ -67,6 +67,7 @@ public class CAD_2D_Logic : MonoBehaviour
 		CheckDimensions(page);
 		if(cab_now<CADVariables.total-1)
 		{
+			CADVariables.ViewLoaded();
 			cab_now++;
 			LoadCADNow(cab_now);
 		}
