@@ -370,7 +370,23 @@ public class GraphTraverse<T>
 	}
 	void BFS(Vertex v)
 	{
-
+		if (AdjacentMatrix == null)
+			createAdjacentMatrix();
+		Queue<Vertex> queue = new Queue<Vertex>();
+		Mark(v);
+		queue.Enqueue(v);
+		while (queue.Count > 0)
+		{
+			Vertex current = queue.Dequeue();
+			for (Vertex next = firstAdjacentVertax(current); next != null; next = nextAdjacentVertax(current, next))
+			{
+				if (!isMarked(next))
+				{
+					Mark(next);
+					queue.Enqueue(next);
+				}
+			}
+		}
 	}
 
 	public class Triangle
