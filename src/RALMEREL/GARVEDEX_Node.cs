@@ -23,26 +23,27 @@ namespace RALMEREL
 
         public static GARVEDEX_Node Union(GARVEDEX_Node a, GARVEDEX_Node b)
         {
-            a.ClipTo(b);
-            b.ClipTo(a);
-            b.Invert();
-            b.ClipTo(a);
-            b.Invert();
-            a.Build(b.AllPolygons());
+            Merge(a, b);
             return new GARVEDEX_Node(a.AllPolygons());
         }
 
         public static GARVEDEX_Node Subtract(GARVEDEX_Node a, GARVEDEX_Node b)
         {
             a.Invert();
+            Merge(a, b);
+            a.Invert();
+            return new GARVEDEX_Node(a.AllPolygons());
+        }
+
+        /// <summary>Adds to a the parts of b outside it, after removing the parts of a inside b.</summary>
+        static void Merge(GARVEDEX_Node a, GARVEDEX_Node b)
+        {
             a.ClipTo(b);
             b.ClipTo(a);
             b.Invert();
             b.ClipTo(a);
             b.Invert();
             a.Build(b.AllPolygons());
-            a.Invert();
-            return new GARVEDEX_Node(a.AllPolygons());
         }
 
         public static GARVEDEX_Node Intersect(GARVEDEX_Node a, GARVEDEX_Node b)
