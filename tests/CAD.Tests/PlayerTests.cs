@@ -90,13 +90,13 @@ public class PlayerTests
     static (Vector2 start, Vector2 end)[] Lines(JToken page) =>
         page["Data"]["Points"].Select(p => (new Vector2((float)p["start"][0], (float)p["start"][1]), new Vector2((float)p["end"][0], (float)p["end"][1]))).ToArray();
 
-    static bool Near(Vector2 a, Vector2 b) => (a - b).magnitude() < 6;
+    static bool Near(Vector2 a, Vector2 b) => ((Vector3)(a - b)).magnitude < 6;
 
     /// <summary>True when some line of the page runs along the edge from a to b.</summary>
     static bool Drawn((Vector2 start, Vector2 end)[] lines, Vector2 a, Vector2 b) =>
         lines.Any(l => (Near(l.start, a) && Near(l.end, b)) || (Near(l.start, b) && Near(l.end, a)));
 
-    static float Length((Vector2 start, Vector2 end) l) => (l.end - l.start).magnitude();
+    static float Length((Vector2 start, Vector2 end) l) => ((Vector3)(l.end - l.start)).magnitude;
 
     /// <summary>The edges of a box given by its least and greatest corners.</summary>
     static List<(Vector3, Vector3)> Edges(Vector3 min, Vector3 max)
@@ -167,9 +167,4 @@ public class PlayerTests
             Assert.False(run.Has("3D.json"));
         }
     }
-}
-
-static class Vector2Length
-{
-    public static float magnitude(this Vector2 v) => (float)Math.Sqrt(v.x * v.x + v.y * v.y);
 }
