@@ -106,11 +106,11 @@ public class CommandLine : MonoBehaviour
     }
 
     /// <summary>
-    /// Elapsed ticks since Awake are divided by 10^8 and rounded to two places: 250,000,000 ticks
-    /// give 2.5.
+    /// Elapsed ticks since Awake are divided by 10^7 (ticks per second) and rounded to two places:
+    /// 250,000,000 ticks give 25.
     /// </summary>
     public float TimeCalculate()
     {
-        return (float)System.Math.Round((System.DateTime.Now.Ticks - startTime) / 10000f / 10000f, 2);
+        return (float)System.Math.Round((System.DateTime.Now.Ticks - startTime) / 10000f / 1000f, 2);
     }
 }

@@ -370,8 +370,7 @@ public class GraphTraverse<T>
 	}
 	void BFS(Vertex v)
 	{
-		if (AdjacentMatrix == null)
-			createAdjacentMatrix();
+		createAdjacentMatrix();
 		Queue<Vertex> queue = new Queue<Vertex>();
 		Mark(v);
 		queue.Enqueue(v);

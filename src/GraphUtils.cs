@@ -464,9 +464,9 @@ public class GraphUtils
 
             {
 
-                if ((testVertex.data.y - (long)lefPoint.y) * (rigPoint.x - lefPoint.x) <
+                if ((testVertex.data.y - lefPoint.y) * (rigPoint.x - lefPoint.x) <
 
-                    (rigPoint.y - (long)lefPoint.y) * (testVertex.data.x - lefPoint.x))
+                    (rigPoint.y - lefPoint.y) * (testVertex.data.x - lefPoint.x))
 
                 {
 

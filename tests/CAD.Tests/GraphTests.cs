@@ -53,6 +53,13 @@ public class GraphTests
 
         Assert.All(v.Take(3), x => Assert.True(x.isVisited));
         Assert.All(v.Skip(3), x => Assert.False(x.isVisited));
+
+        // the graph grows after a traversal: the next one sees the new vertex
+        g.DFSTraverse();
+        V extra = new V(new Vector3(9, 1, 0));
+        g.AppendGraphData(new List<V> { extra }, new List<GraphTraverse<Vector3>.Edge> { Edge(v[0], extra) });
+        g.BFSTraverse();
+        Assert.True(extra.isVisited);
     }
 
     [Fact]
@@ -109,6 +116,12 @@ public class GraphTests
         Assert.True(GraphUtils.IsInPolygon(square, inside));
         Assert.False(GraphUtils.IsInPolygon(square, outside));
         Assert.False(GraphUtils.IsInPolygon(square.Take(2).ToArray(), inside));
+
+        V[] u = new[] { new Vector3(0, 0, 0), new Vector3(6, 0, 0), new Vector3(6, 4, 0), new Vector3(4, 4, 0),
+            new Vector3(4, 1.5f, 0), new Vector3(2, 1.5f, 0), new Vector3(2, 4, 0), new Vector3(0, 4, 0) }.Select(p => new V(p)).ToArray();
+        V belowNotch = new V(new Vector3(3, 1.4f, 0));
+        Assert.True(GraphUtils.ptInPolygon(u, belowNotch));
+        Assert.True(GraphUtils.IsInPolygon(u, belowNotch));
         Assert.Equal(100, GraphUtils.GetPolygonArea(new List<Vector3> { A, B, C, D }));
     }
 }

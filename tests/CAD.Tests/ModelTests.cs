@@ -137,7 +137,7 @@ public class ModelTests
         Assert.True(Near(model.CameraAngle() * Vector3.forward, new Vector3(0, 0, -1)));
 
         var command = new CommandLine { startTime = DateTime.Now.Ticks - 250000000 };
-        Assert.Equal(2.5f, command.TimeCalculate());
+        Assert.Equal(25f, command.TimeCalculate());
 
         var triple = new FixedArray3<string> { [0] = "a", [2] = "a" };
         Assert.True(triple.Contains(null));
