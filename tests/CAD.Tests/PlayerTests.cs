@@ -61,6 +61,11 @@ public class PlayerTests
         }
         foreach (JToken page in run.Pages("2D.json"))
             Assert.Equal(new[] { "800", "600" }, page["Dimensions"].Select(d => (string)d["DimenstionLines"].Single()["text"]));
+        // The door cabinet's front shows the door's outline, the open one's its tilted shelf.
+        JArray fronts = run.Pages("2D.json");
+        float height = (float)fronts[1]["maxY"] - (float)fronts[1]["minY"];
+        Assert.Equal(2, Lines(fronts[1]).Count(l => Math.Abs(l.start.x - l.end.x) < 0.01f && Length(l) > height / 2));
+        Assert.Contains(Lines(fronts[0]), l => Length(l) > 100 && Math.Abs((l.end.y - l.start.y) / (l.end.x - l.start.x)) is > 0.03f and < 0.2f);
 
         string[] logs = run.Read("Logs.txt").Split('\n');
         Assert.Equal(1, logs.Count(l => l == "1/2"));
