@@ -111,6 +111,6 @@ public class CommandLine : MonoBehaviour
     /// </summary>
     public float TimeCalculate()
     {
-        return (float)System.Math.Round((System.DateTime.Now.Ticks - startTime) / 10000f / 1000f, 2);
+        return (float)System.Math.Round((System.DateTime.Now.Ticks - startTime) / (float)System.TimeSpan.TicksPerSecond, 2);
     }
 }

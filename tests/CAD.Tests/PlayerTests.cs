@@ -59,10 +59,10 @@ public class PlayerTests
             Assert.Equal(new[] { 0, 1 }, pages.Select(p => (int)p["page"]));
             Assert.All(pages, p => Assert.NotEmpty(p["Data"]["Points"]));
         }
-        foreach (JToken page in run.Pages("2D.json"))
+        JArray fronts = run.Pages("2D.json");
+        foreach (JToken page in fronts)
             Assert.Equal(new[] { "800", "600" }, page["Dimensions"].Select(d => (string)d["DimenstionLines"].Single()["text"]));
         // The door cabinet's front shows the door's outline, the open one's its tilted shelf.
-        JArray fronts = run.Pages("2D.json");
         float height = (float)fronts[1]["maxY"] - (float)fronts[1]["minY"];
         Assert.Equal(2, Lines(fronts[1]).Count(l => Math.Abs(l.start.x - l.end.x) < 0.01f && Length(l) > height / 2));
         Assert.Contains(Lines(fronts[0]), l => Length(l) > 100 && Math.Abs((l.end.y - l.start.y) / (l.end.x - l.start.x)) is > 0.03f and < 0.2f);
