@@ -42,7 +42,7 @@ public class CADLoader : MonoBehaviour {
         operations.lines3D = new List<Lines3D>();
         operations.lines2D = new List<Lines2D>();
 
-        var renderers = AllWBS[cab_now].GetComponentsInChildren<MeshRenderer>();
+        var renderers = AllWBS[cab_now].GetComponentsInChildren<MeshRenderer>(true);
 
         var ggmd = AllWBS[cab_now].GetComponent<GG_Model_Data>();
         Vector3 pos = new Vector3(ggmd.width, 0, -ggmd.depth * 2);
@@ -412,7 +412,7 @@ public class CADLoader : MonoBehaviour {
     }
 
     public IEnumerator SetSinglePlankVertices(Transform plank) {
-        Vector3[] VerticesFilter = plank.GetComponent<MeshFilter>().mesh.vertices;
+        Vector3[] VerticesFilter = plank.GetComponent<MeshFilter>().sharedMesh.vertices;
         List<Vector3> Vertices = new List<Vector3>();
         List<Transform> CurrentPoints = new List<Transform>();
 

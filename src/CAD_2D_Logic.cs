@@ -33,7 +33,7 @@ public class CAD_2D_Logic : MonoBehaviour
 		Vector3 centre = new RalmeRel().Centroid(ward);
 		Vector3 cam_position = new Vector3((centre.x/2)+cabData.width, centre.y, centre.z+((cabData.width*2)+(cabData.height*2)));
 		cam.transform.position = cam_position;
-		MeshRenderer[] renderers = ward.GetComponentsInChildren<MeshRenderer>();
+		MeshRenderer[] renderers = ward.GetComponentsInChildren<MeshRenderer>(true);
 
 		GG_Model_Data data = ward.GetComponent<GG_Model_Data>();
 		Vector3 fixedPosition = new Vector3(data.width,0,-data.depth*2);
@@ -174,6 +174,10 @@ public class CAD_2D_Logic : MonoBehaviour
 					page.maxY = start.y;
 				}
 			}
+			page.minX = Math.Min(page.minX, end.x);
+			page.maxX = Math.Max(page.maxX, end.x);
+			page.minY = Math.Min(page.minY, end.y);
+			page.maxY = Math.Max(page.maxY, end.y);
 
 			CADVariables._3D_operations.lines2D.Add(l2d);
 
@@ -442,6 +446,7 @@ public class CAD_2D_Logic : MonoBehaviour
 						break;
 					default:
 						incrementVector.z = increment;
+						startPos = startPosition.transform.localPosition.z;
 						endPos = endPosition.transform.localPosition.z;
 						break;
 				}
@@ -536,7 +541,7 @@ public class CAD_2D_Logic : MonoBehaviour
 	public IEnumerator SetSinglePlankVertices(Transform plank)
 	{
 		Children_Data child = plank.GetComponent<Children_Data>();
-		Mesh mesh = plank.GetComponent<MeshFilter>().mesh;
+		Mesh mesh = plank.GetComponent<MeshFilter>().sharedMesh;
 		List<Vector3> verticesRef = new List<Vector3>();
 		List<Transform> currentVertices = new List<Transform>();
 		if(child.partType == "CurvePlank")

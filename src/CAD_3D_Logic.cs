@@ -50,7 +50,7 @@ public class CAD_3D_Logic : MonoBehaviour
         CADVariables._3D_operations.lines3D = new List<Lines3D>();
         CADVariables._3D_operations.lines2D = new List<Lines2D>();
         Transform wbs = CADVariables.AllWBS[cab_now];
-        MeshRenderer[] renderers = wbs.GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] renderers = wbs.GetComponentsInChildren<MeshRenderer>(true);
         var modelData = wbs.GetComponent<RALMEREL.GG_Model_Data>();
         // For width 600 and depth 400 the cabinet goes to (600, 0, -800), offset by its width on x
         // and by twice its depth toward negative z.
@@ -547,7 +547,7 @@ public class CAD_3D_Logic : MonoBehaviour
     /// </summary>
     public IEnumerator SetSinglePlankVertices(Transform plank)
     {
-        Mesh plank_mesh = plank.GetComponent<MeshFilter>().mesh;
+        Mesh plank_mesh = plank.GetComponent<MeshFilter>().sharedMesh;
         List<Vector3> vertices = new();
         List<Transform> v3ss = new();
         foreach (var v3 in plank_mesh.vertices)

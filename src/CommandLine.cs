@@ -88,7 +88,7 @@ public class CommandLine : MonoBehaviour
             if (args[i].StartsWith("guiguicad"))
             {
                 file_path = args[i];
-                file_data = System.IO.File.OpenText(file_path).ReadToEnd();
+                file_data = System.IO.File.ReadAllText(file_path);
             }
         }
         // A missing argument and an empty file end the same way.

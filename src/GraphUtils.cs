@@ -116,7 +116,7 @@ public class GraphUtils
 
                     if (solution.Count > 0)
                     {
-                        if (Math.Abs(Math.Abs(Clipper.Area(subj[0])) - Math.Abs(Clipper.Area(solution[0]))) < 10000000)
+                        if (Math.Abs(Math.Abs(Clipper.Area(subj[0])) - Math.Abs(Clipper.Area(solution[0]))) < Math.Abs(Clipper.Area(subj[0])) / 1000000)
                         {
                             Debug.Log("p1:" + p1.ToString() + "  p2:" + p2.ToString() + " p2 removed");
                             polygonSet.Remove(polygonSet[j]);

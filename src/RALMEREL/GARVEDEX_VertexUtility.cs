@@ -347,7 +347,10 @@ namespace RALMEREL
             if(vertex.HasArrays(GARVEDEX_VertexAttributes.Normal))
                 v.normal = transform.TransformDirection(vertex.normal);
             if(vertex.HasArrays(GARVEDEX_VertexAttributes.Tangent))
-                v.tangent = transform.rotation * (Vector3)vertex.tangent;
+            {
+                Vector3 tangent = transform.rotation * (Vector3)vertex.tangent;
+                v.tangent = new Vector4(tangent.x, tangent.y, tangent.z, vertex.tangent.w);
+            }
             if(vertex.HasArrays(GARVEDEX_VertexAttributes.Texture0))
                 v.uv0 = vertex.uv0;
             if(vertex.HasArrays(GARVEDEX_VertexAttributes.Texture1))

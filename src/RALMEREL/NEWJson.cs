@@ -273,6 +273,7 @@ namespace RALMEREL
 		  rotateEdge   = Child.rotateEdge;
 		  wrackRotate  = Child.wrackRotate;
 		  lastCurve    = Child.lastCurve;
+		  curveString  = Child.curveString;
 		  handleType   = Child.handleType;
 		  style        = Child.style;
 		  children     = Child.children;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Newtonsoft.Json;
 using System.Linq;
@@ -19,9 +20,9 @@ namespace RALMEREL
             string strX = strList[0];
             string strY = strList[1];
             string strZ = strList[2];
-            float x = float.Parse(strX);
-            float y = float.Parse(strY);
-            float z = float.Parse(strZ);
+            float x = float.Parse(strX, CultureInfo.InvariantCulture);
+            float y = float.Parse(strY, CultureInfo.InvariantCulture);
+            float z = float.Parse(strZ, CultureInfo.InvariantCulture);
 
             float width = Child.width;
             float height = Child.height;
@@ -77,8 +78,6 @@ namespace RALMEREL
             col1.size = new Vector3(col1.size.x - offset, col1.size.y - offset, col1.size.z - offset);
             col2.size = new Vector3(col2.size.x / factor, col2.size.y - offset, col2.size.z - offset);
             col3.size = new Vector3(col3.size.x - offset, col3.size.y / factor, col3.size.z - offset);
-            col4.size = new Vector3(col4.size.x - offset, col4.size.y - offset, col4.size.z / factor);
-
             col4.size = new Vector3(col4.size.x - offset, col4.size.y - offset, col4.size.z / factor);
         }
 
@@ -258,9 +257,9 @@ namespace RALMEREL
             string strX = strList[0];
             string strY = strList[1];
             string strZ = strList[2];
-            float x = -float.Parse(strX) * 2;
-            float y = float.Parse(strY) * 2;
-            float z = -float.Parse(strZ) * 2;
+            float x = -float.Parse(strX, CultureInfo.InvariantCulture) * 2;
+            float y = float.Parse(strY, CultureInfo.InvariantCulture) * 2;
+            float z = -float.Parse(strZ, CultureInfo.InvariantCulture) * 2;
             return new Vector3(x, y, z);
         }
 
@@ -331,9 +330,9 @@ namespace RALMEREL
             string strX = strList[0];
             string strY = strList[1];
             string strZ = strList[2];
-            float x = float.Parse(strX);
-            float y = float.Parse(strY);
-            float z = float.Parse(strZ);
+            float x = float.Parse(strX, CultureInfo.InvariantCulture);
+            float y = float.Parse(strY, CultureInfo.InvariantCulture);
+            float z = float.Parse(strZ, CultureInfo.InvariantCulture);
             return new Vector3(x, y, z);
         }
 
@@ -385,7 +384,7 @@ namespace RALMEREL
                     float yData = (float)item.y / num;
                     float bData = 0;
                     bData = item.b;
-                    str += "{\"x\":" + xData + ",\"y\":" + yData + ",\"b\":" + bData + "},";
+                    str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
                 }
             }
             if (str.EndsWith(","))
@@ -408,7 +407,7 @@ namespace RALMEREL
                         float yData = (float)item.y / num;
                         float bData = 0;
                         bData = item.b;
-                        str += "{\"x\":" + xData + ",\"y\":" + yData + ",\"b\":" + bData + "},";
+                        str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
                     }
                     str += "],";
                 }
@@ -453,7 +452,7 @@ namespace RALMEREL
                 widthver = 0.0f,
                 heightver = 0.0f
             };
-            float scole = 0;
+            float scole = 1;
             float height = thickness;
             //生成贝塞尔曲线数据
             var polygonVector2 = GetVector2s(getPolygon(lastData.vertex));
@@ -760,6 +759,7 @@ namespace RALMEREL
                 var length1 = mesh.transform.childCount;
                 for (int j = 0; j < length1; j++)
                 {
+                    mesh.transform.GetChild(j).gameObject.SetActive(false);
                     UnityEngine.Object.Destroy(mesh.transform.GetChild(j).gameObject);
                 }
             }
@@ -846,6 +846,7 @@ namespace RALMEREL
             sharedMesh.normals = mesh.normals;
             sharedMesh.triangles = mesh.triangles;
             sharedMesh.RecalculateNormals();
+            UnityEngine.Object.Destroy(mesh);
             newObject.GetComponent<MeshRenderer>().material = newMaterial;
             return newObject;
         }
@@ -963,15 +964,18 @@ namespace RALMEREL
             var n = root.childCount;
             if (n > 0)
             {
+                int count = n;
                 foreach (Transform child in root)
                 {
                     _position += child.transform.position;
                     if (child.childCount > 0)
                     {
-                        _position += Centroid(child);
+                        int below = child.GetComponentsInChildren<Transform>(true).Length - 1;
+                        _position += Centroid(child) * below;
+                        count += below;
                     }
                 }
-                _position = _position / (n + 1);
+                _position = _position / count;
             }
             return _position;
         }

@@ -10,6 +10,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 /// ObjectData
@@ -100,20 +101,23 @@ namespace RALMEREL
     }
     
     /// <summary>
-    /// Sums the world positions of the children, plus each child's own recursive result, and
-    /// divides by one more than the child count. So two leaf children at x=0 and x=3 give x=1, not
-    /// 1.5. A node with no children returns the zero vector.
+    /// The mean of the world positions of all the descendants: each child's position, plus each
+    /// child's own recursive result weighted by the number of its descendants. So two leaf
+    /// children at x=0 and x=3 give x=1.5. A node with no children returns the zero vector.
     /// </summary>
     public Vector3 AbsoluteCentroid(Transform root){
         Vector3 centroid = Vector3.zero;
         if(root.childCount > 0){
+          int count = root.childCount;
           foreach(Transform child in root){
             centroid +=  child.transform.position;
             if(child.childCount > 0){
-              centroid += AbsoluteCentroid(child);
+              int below = child.GetComponentsInChildren<Transform>(true).Length - 1;
+              centroid += AbsoluteCentroid(child) * below;
+              count += below;
             }
           }
-          centroid = centroid/(root.childCount+1);
+          centroid = centroid/count;
         }
         return centroid;
     }
@@ -174,9 +178,9 @@ namespace RALMEREL
       string x     = _array[0];
       string y     = _array[1];
       string z     = _array[2];
-      float _x     = float.Parse(x);
-      float _y     = float.Parse(y);
-      float _z     = float.Parse(z);
+      float _x     = float.Parse(x, CultureInfo.InvariantCulture);
+      float _y     = float.Parse(y, CultureInfo.InvariantCulture);
+      float _z     = float.Parse(z, CultureInfo.InvariantCulture);
       float width  = model.width;
       float height = model.height;
       float depth  = model.depth;

@@ -92,20 +92,22 @@ namespace UnityEngine
         internal Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
         public T GetComponent<T>() where T : class => GetComponent(typeof(T)) as T;
 
-        /// <summary>This object and all its descendants, depth first.</summary>
-        public T[] GetComponentsInChildren<T>() where T : class
+        /// <summary>This object and all its descendants, depth first; those not active in the
+        /// hierarchy only when includeInactive is set.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             List<T> found = new List<T>();
-            Collect(this, found);
+            Collect(this, found, includeInactive);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject g, List<T> found) where T : class
+        static void Collect<T>(GameObject g, List<T> found, bool includeInactive) where T : class
         {
+            if (!includeInactive && !g.activeInHierarchy) return;
             foreach (Component c in g.components)
                 if (c is T t) found.Add(t);
             foreach (Transform child in g.transform.children)
-                Collect(child.gameObject, found);
+                Collect(child.gameObject, found, includeInactive);
         }
 
         internal void DestroyNow()
@@ -159,7 +161,7 @@ namespace UnityEngine
         internal override bool Alive => !destroyed && !gameObject.destroyed;
         internal virtual void OnAttach() { }
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
-        public T[] GetComponentsInChildren<T>() where T : class => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class => gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Transform : Component, IEnumerable

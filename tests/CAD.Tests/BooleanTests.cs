@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using RALMEREL;
 using UnityEngine;
 using Xunit;
@@ -21,6 +22,9 @@ public class BooleanTests
         GameObject b = Box("b", new Vector3(1, 1, 1), new Vector3(2, 2, 2));
 
         Assert.Equal(8, TestScene.Volume(a.GetComponent<MeshFilter>().mesh), 3);
+        foreach (Mesh mesh in new[] { a.GetComponent<MeshFilter>().mesh, b.GetComponent<MeshFilter>().mesh })
+            mesh.tangents = Enumerable.Repeat(new Vector4(1, 0, 0, -1), mesh.vertexCount).ToArray();
+        Assert.All(RalmeRelBool.Intersect(a, b).mesh.tangents, t => Assert.Equal(-1, t.w));
         Assert.Equal(7, TestScene.Volume(RalmeRelBool.Subtract(a, b).mesh), 3);
         Assert.Equal(15, TestScene.Volume(RalmeRelBool.Union(a, b).mesh), 3);
         Assert.Equal(1, TestScene.Volume(RalmeRelBool.Intersect(a, b).mesh), 3);

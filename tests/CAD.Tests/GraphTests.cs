@@ -10,12 +10,13 @@ public class GraphTests
 
     static GraphTraverse<Vector3>.Edge Edge(V a, V b) => new GraphTraverse<Vector3>.Edge { startVertex = a, endVertex = b };
 
-    /// <summary>The square ABCD with its four sides and the diagonal AC.</summary>
-    static GraphTraverse<Vector3> Square()
+    /// <summary>The square ABCD, scaled, with its four sides and the diagonal AC; listed A, C, B, D,
+    /// the traversal finds the square last.</summary>
+    static GraphTraverse<Vector3> Square(float scale = 1)
     {
         var g = new GraphTraverse<Vector3>();
-        V a = new V(A), b = new V(B), c = new V(C), d = new V(D);
-        g.AppendGraphData(new List<V> { a, b, c, d },
+        V a = new V(A * scale), b = new V(B * scale), c = new V(C * scale), d = new V(D * scale);
+        g.AppendGraphData(new List<V> { a, c, b, d },
             new List<GraphTraverse<Vector3>.Edge> { Edge(a, b), Edge(b, c), Edge(c, d), Edge(d, a), Edge(a, c) });
         return g;
     }
@@ -38,6 +39,12 @@ public class GraphTests
         var kept = GraphUtils.GetPolygon(g);
         Assert.Equal(2, kept.Count);
         Assert.All(kept, p => Assert.Equal(50, GraphUtils.GetPolygonArea(p), 3));
+        // A small square keeps its two triangles too, not the square.
+        g = Square(0.1f);
+        g.DFSTraverse();
+        kept = GraphUtils.GetPolygon(g);
+        Assert.Equal(2, kept.Count);
+        Assert.All(kept, p => Assert.Equal(0.5, GraphUtils.GetPolygonArea(p), 3));
     }
 
     [Fact]

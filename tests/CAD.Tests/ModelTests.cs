@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using RALMEREL;
@@ -21,41 +22,57 @@ public class ModelTests
     public void LoadCADCabinetBuildsTheSampleAsSceneObjects()
     {
         TestScene.Fresh();
-        string json = File.ReadAllText(TestScene.Repo("samples/guiguicad-sample.json"));
-        Transform root = new RalmeRelModel().LoadCADCabinet(json);
+        // A machine whose locale writes decimals with a comma reads the design the same way.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            string json = File.ReadAllText(TestScene.Repo("samples/guiguicad-sample.json"));
+            Transform root = new RalmeRelModel().LoadCADCabinet(json);
 
-        Assert.Equal(2, root.childCount);
-        Assert.True(Near(root.GetChild(0).position, Vector3.zero));
-        Assert.True(Near(root.GetChild(1).position, new Vector3(-1.2f, 0, 0)));
-        Assert.Equal("sample room", Camera.main.GetComponent<RalmeRelClass>().Json_Data.room);
+            Assert.Equal(2, root.childCount);
+            Assert.True(Near(root.GetChild(0).position, Vector3.zero));
+            Assert.True(Near(root.GetChild(1).position, new Vector3(-1.2f, 0, 0)));
+            Assert.Equal("sample room", Camera.main.GetComponent<RalmeRelClass>().Json_Data.room);
 
-        Transform open = root.GetChild(0), door = root.GetChild(1);
-        Assert.Equal(6, open.childCount);
-        Assert.All(open.Cast<Transform>(), p => Assert.Equal("Plank", PartType(p)));
-        Assert.Null(Find(root, "Handle"));
-        Assert.Null(Find(root, "水槽"));
+            Transform open = root.GetChild(0), door = root.GetChild(1);
+            Assert.Equal(6, open.childCount);
+            Assert.All(open.Cast<Transform>(), p => Assert.Equal("Plank", PartType(p)));
+            Assert.Null(Find(root, "Handle"));
+            Assert.Null(Find(root, "水槽"));
 
-        Transform shelf = Find(open, "层板");
-        Assert.True(Near(shelf.localRotation * new Vector3(1, 0, 0), new Vector3((float)Math.Cos(5 * Math.PI / 180), (float)Math.Sin(5 * Math.PI / 180), 0)));
+            Transform shelf = Find(open, "层板");
+            Assert.True(Near(shelf.localRotation * new Vector3(1, 0, 0), new Vector3((float)Math.Cos(5 * Math.PI / 180), (float)Math.Sin(5 * Math.PI / 180), 0)));
 
-        Transform body = Find(door, "柜体");
-        Assert.Equal("Parent", PartType(body));
-        Assert.Null(body.GetComponent<MeshFilter>());
-        Assert.Equal(4, body.childCount);
+            Transform body = Find(door, "柜体");
+            Assert.Equal("Parent", PartType(body));
+            Assert.Null(body.GetComponent<MeshFilter>());
+            Assert.Equal(4, body.childCount);
 
-        Transform singleDoor = Find(door, "SingleDoor");
-        Assert.Equal("Door", PartType(singleDoor));
-        Assert.Equal(0, singleDoor.childCount);
-        Assert.Equal(24, singleDoor.GetComponent<MeshFilter>().mesh.vertexCount);
+            Transform singleDoor = Find(door, "SingleDoor");
+            Assert.Equal("Door", PartType(singleDoor));
+            Assert.Equal(0, singleDoor.childCount);
+            Assert.Equal(24, singleDoor.GetComponent<MeshFilter>().mesh.vertexCount);
 
-        Transform curve = Find(door, "弧形顶板");
-        Assert.Equal("CurvePlank", PartType(curve));
-        Assert.True(curve.GetComponent<MeshFilter>().mesh.vertexCount > 0);
-        Assert.NotNull(curve.GetComponent<MeshCollider>().sharedMesh);
-        // LastCurve on mount "z.-y": a 90 degree turn about X and -90 about Z, moved by the width and
-        // twice the doubled thickness.
-        Assert.True(Near(curve.localPosition, new Vector3(-1.2f, 1.672f, -0.6f)));
-        Assert.True(Near(curve.localRotation * Vector3.up, Quaternion.Euler(90, 0, -90) * Vector3.up));
+            Transform curve = Find(door, "弧形顶板");
+            Assert.Equal("CurvePlank", PartType(curve));
+            Assert.True(curve.GetComponent<MeshFilter>().mesh.vertexCount > 0);
+            Assert.NotNull(curve.GetComponent<MeshCollider>().sharedMesh);
+            // LastCurve on mount "z.-y": a 90 degree turn about X and -90 about Z, moved by the width and
+            // twice the doubled thickness.
+            Assert.True(Near(curve.localPosition, new Vector3(-1.2f, 1.672f, -0.6f)));
+            Assert.True(Near(curve.localRotation * Vector3.up, Quaternion.Euler(90, 0, -90) * Vector3.up));
+            // Called alone, CurveGeometry leaves the panel at its full size.
+            Children record = new RalmeRelModel().LoadJSON(json).models[1].children[2];
+            Assert.True(Near(new RalmeRel().CurveGeometry(record, new GameObject("parent")).transform.localScale, Vector3.one));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -130,10 +147,13 @@ public class ModelTests
         Transform b = new GameObject("b").transform;
         b.SetParent(root);
         b.position = new Vector3(3, 0, 0);
+        Transform c = new GameObject("c").transform;
+        c.SetParent(b);
+        c.position = new Vector3(6, 0, 0);
         var model = new RalmeRelModel();
-        Assert.True(Near(gg.Centroid(root), new Vector3(1, 0, 0)));
-        Assert.True(Near(model.AbsoluteCentroid(root), new Vector3(1, 0, 0)));
-        Assert.True(Near(model.Centroid(root), new Vector3(1, 0, 10)));
+        Assert.True(Near(gg.Centroid(root), new Vector3(3, 0, 0)));
+        Assert.True(Near(model.AbsoluteCentroid(root), new Vector3(3, 0, 0)));
+        Assert.True(Near(model.Centroid(root), new Vector3(3, 0, 10)));
         Assert.True(Near(model.CameraAngle() * Vector3.forward, new Vector3(0, 0, -1)));
 
         var command = new CommandLine { startTime = DateTime.Now.Ticks - 250000000 };

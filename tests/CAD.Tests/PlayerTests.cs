@@ -65,6 +65,8 @@ public class PlayerTests
         // The door cabinet's front shows the door's outline, the open one's its tilted shelf.
         float height = (float)fronts[1]["maxY"] - (float)fronts[1]["minY"];
         Assert.Equal(2, Lines(fronts[1]).Count(l => Math.Abs(l.start.x - l.end.x) < 0.01f && Length(l) > height / 2));
+        // The door's four edges and the curved panel's six; extras along z made no stray pieces.
+        Assert.Equal(10, Lines(fronts[1]).Length);
         Assert.Contains(Lines(fronts[0]), l => Length(l) > 100 && Math.Abs((l.end.y - l.start.y) / (l.end.x - l.start.x)) is > 0.03f and < 0.2f);
 
         string[] logs = run.Read("Logs.txt").Split('\n');
@@ -138,17 +140,17 @@ public class PlayerTests
         Assert.Equal(9, lines3D.Count(l => Length(l) > 10));
 
         // The front camera stands at (centre.x / 2 + width, centre.y, centre.z + 2 x (width +
-        // height)) of the cabinet's centroid (0, 0, -0.3) before the move, looking along -z.
-        var projectFront = Projector(new Vector3(0.6f, 0, 2.5f), new RalmeRelModel().CameraAngle());
+        // height)) of the cabinet's centroid (0, 0, -0.6) before the move, looking along -z.
+        var projectFront = Projector(new Vector3(0.6f, 0, 2.2f), new RalmeRelModel().CameraAngle());
         var lines2D = Lines(plank.Pages("2D.json").Single());
         Assert.Equal(4, lines2D.Length);
         Assert.All(Edges(min, max).Where(e => e.Item1.z == max.z && e.Item2.z == max.z),
             e => Assert.True(Drawn(lines2D, projectFront(e.Item1), projectFront(e.Item2))));
 
-        // A door in front of a smaller plank hides it: the centroid is (-0.1, 0.1, -0.6) / 3.
+        // A door in front of a smaller plank hides it: the centroid is (-0.1, 0.1, -0.6) / 2.
         Run door = Start("guiguicad-door.json", Design(InsetPlank, Door), "guiguicad-door.json");
         Assert.Equal(0, door.ExitCode);
-        projectFront = Projector(new Vector3(0.6f - 0.1f / 6, 0.1f / 3, 2.6f), new RalmeRelModel().CameraAngle());
+        projectFront = Projector(new Vector3(0.6f - 0.1f / 4, 0.1f / 2, 2.5f), new RalmeRelModel().CameraAngle());
         lines2D = Lines(door.Pages("2D.json").Single());
         Assert.Equal(4, lines2D.Length);
         Assert.All(Edges(new Vector3(-0.6f, 0, -0.6f), new Vector3(0.6f, 1.6f, -0.56f)).Where(e => e.Item1.z == -0.56f && e.Item2.z == -0.56f),
