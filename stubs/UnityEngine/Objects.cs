@@ -97,17 +97,16 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             List<T> found = new List<T>();
-            Collect(this, found, includeInactive);
+            if (includeInactive || activeInHierarchy) Collect(this, found, includeInactive);
             return found.ToArray();
         }
 
         static void Collect<T>(GameObject g, List<T> found, bool includeInactive) where T : class
         {
-            if (!includeInactive && !g.activeInHierarchy) return;
             foreach (Component c in g.components)
                 if (c is T t) found.Add(t);
             foreach (Transform child in g.transform.children)
-                Collect(child.gameObject, found, includeInactive);
+                if (includeInactive || child.gameObject.activeSelf) Collect(child.gameObject, found, includeInactive);
         }
 
         internal void DestroyNow()
