@@ -68,7 +68,7 @@ namespace Poly2Tri.Triangulation.Delaunay
 {
     public class DelaunayTriangle
     {
-        public SolreTo.FixedArray3<TriangulationPoint> Points;
+        public FixedArray3<TriangulationPoint> Points;
         public DelaunayTriangle(TriangulationPoint a, TriangulationPoint b, TriangulationPoint c)
         {
             Points[0] = a;

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using RALMEREL;
-using SolreTo;
+using Poly2Tri;
 using UnityEngine;
 using Xunit;
 

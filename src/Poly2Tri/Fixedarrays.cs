@@ -7,7 +7,7 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace SolreTo
+namespace Poly2Tri
 {
 /// <summary>
 /// With the class constraint, == in Contains, IndexOf and Clear(value) compares references, so
