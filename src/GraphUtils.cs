@@ -83,7 +83,7 @@ public class GraphUtils
             {
                 PolygonPoint pp = new PolygonPoint(gv.data.x, gv.data.y);
                 polygonP.Add(pp);
-                IntPoint ip= new IntPoint((double)(gv.data.x*1000), (double)(gv.data.y*1000));
+                IntPoint ip= new IntPoint(gv.data.x*1000, gv.data.y*1000);
                 polygonC.Add(ip);
             }
             group_PolysP.Add(polygonP);

@@ -380,8 +380,8 @@ namespace RALMEREL
                 foreach (var item in vertex)
                 {
                     float num = 500f;
-                    float xData = (float)item.x / num;
-                    float yData = (float)item.y / num;
+                    float xData = item.x / num;
+                    float yData = item.y / num;
                     float bData = 0;
                     bData = item.b;
                     str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
@@ -403,8 +403,8 @@ namespace RALMEREL
                     foreach (var item in items)
                     {
                         float num = 500f;
-                        float xData = (float)item.x / num;
-                        float yData = (float)item.y / num;
+                        float xData = item.x / num;
+                        float yData = item.y / num;
                         float bData = 0;
                         bData = item.b;
                         str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
@@ -583,8 +583,8 @@ namespace RALMEREL
                     indiceslist.Add(i + bounds);
                     indiceslist.Add(i + bounds + 1);
                     indiceslist.Add(i);
-                    uvlist.Add(new Vector2(1.0f / (float)bounds * i, 0));
-                    uvlist.Add(new Vector2(1.0f / (float)bounds * i, 1));
+                    uvlist.Add(new Vector2(1.0f / bounds * i, 0));
+                    uvlist.Add(new Vector2(1.0f / bounds * i, 1));
                 }
                 else
                 {
@@ -594,8 +594,8 @@ namespace RALMEREL
                     indiceslist.Add(bounds * 2 - 2);
                     indiceslist.Add(bounds * 2 - 1);
                     indiceslist.Add(0);
-                    uvlist.Add(new Vector2(1.0f / (float)bounds * i, 0));
-                    uvlist.Add(new Vector2(1.0f / (float)bounds * i, 1));
+                    uvlist.Add(new Vector2(1.0f / bounds * i, 0));
+                    uvlist.Add(new Vector2(1.0f / bounds * i, 1));
                 }
             }
             bounds = Verticeslist.Count;
@@ -651,8 +651,8 @@ namespace RALMEREL
                             indiceslist.Add(i + num);
                             indiceslist.Add(i + num + 1);
                             indiceslist.Add(i);
-                            uvlist.Add(new Vector2(1.0f / (float)num * i, 0));
-                            uvlist.Add(new Vector2(1.0f / (float)num * i, 1));
+                            uvlist.Add(new Vector2(1.0f / num * i, 0));
+                            uvlist.Add(new Vector2(1.0f / num * i, 1));
                         }
                         else
                         {
@@ -662,8 +662,8 @@ namespace RALMEREL
                             indiceslist.Add(num * 2 - 2);
                             indiceslist.Add(num * 2 - 1);
                             indiceslist.Add(0);
-                            uvlist.Add(new Vector2(1.0f / (float)num * i, 0));
-                            uvlist.Add(new Vector2(1.0f / (float)num * i, 1));
+                            uvlist.Add(new Vector2(1.0f / num * i, 0));
+                            uvlist.Add(new Vector2(1.0f / num * i, 1));
                         }
                     }
                     num = Verticeslist.Count;
@@ -934,7 +934,7 @@ namespace RALMEREL
             var angle = Mathf.Asin(y1 / lent);//反正玄，输入值是比例，输出值是弧度
             if (x1 < 0)
             {
-                angle = 3.1415927f - angle;
+                angle = Mathf.PI - angle;
             }
             return angle;
         }
