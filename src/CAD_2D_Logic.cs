@@ -35,8 +35,7 @@ public class CAD_2D_Logic : MonoBehaviour
 		cam.transform.position = cam_position;
 		MeshRenderer[] renderers = ward.GetComponentsInChildren<MeshRenderer>(true);
 
-		GG_Model_Data data = ward.GetComponent<GG_Model_Data>();
-		Vector3 fixedPosition = new Vector3(data.width,0,-data.depth*2);
+		Vector3 fixedPosition = new Vector3(cabData.width,0,-cabData.depth*2);
 		ward.parent = null;
 		ward.localPosition = fixedPosition;
 		ward.localRotation = Quaternion.identity;

@@ -86,12 +86,9 @@ namespace RALMEREL
         /// </summary>
         public GameObject BoxGeometry(float width = 1, float height = 1, float depth = 1, string name = "Shape", Material material = default, bool fixPivot = true)
         {
-            float x = width;
-            float y = height;
-            float z = depth;
             GameObject mesh = new RalmeRel().AddGameObject(name);
 
-            Vector3[] vertices = Vertices(x, y, z);
+            Vector3[] vertices = Vertices(width, height, depth);
             Vector2[] texCoords = TexCoords();
             Vector3[] normals = Normals();
             int[] indexes = Indexes();
@@ -382,8 +379,7 @@ namespace RALMEREL
                     float num = 500f;
                     float xData = item.x / num;
                     float yData = item.y / num;
-                    float bData = 0;
-                    bData = item.b;
+                    float bData = item.b;
                     str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
                 }
             }
@@ -405,8 +401,7 @@ namespace RALMEREL
                         float num = 500f;
                         float xData = item.x / num;
                         float yData = item.y / num;
-                        float bData = 0;
-                        bData = item.b;
+                        float bData = item.b;
                         str += "{\"x\":" + xData.ToString(CultureInfo.InvariantCulture) + ",\"y\":" + yData.ToString(CultureInfo.InvariantCulture) + ",\"b\":" + bData.ToString(CultureInfo.InvariantCulture) + "},";
                     }
                     str += "],";
@@ -696,12 +691,6 @@ namespace RALMEREL
             MergeMesh(mainNode);
 
             mainNode.transform.SetParent(partent);
-            //恒等于上下左右与坐标角度
-            float minX = maxMinData.minX;
-            float maxX = maxMinData.maxX;
-            float minY = maxMinData.minY;
-            float maxY = maxMinData.maxY;
-            float widthver = maxMinData.widthver;
             mainNode.transform.localScale = new Vector3(scole, scole, scole);
 
             return mainNode;
@@ -872,8 +861,7 @@ namespace RALMEREL
                 return;
             }
 
-            double count = 0;
-            count = Mathf.Ceil(len) / 0.05f; //多边形边的数量
+            double count = Mathf.Ceil(len) / 0.05f; //多边形边的数量
 
             var tangle = (rangle * Math.PI / 180) / 2;
             var radias = (len * 0.5f) / Math.Sin(tangle);
@@ -998,8 +986,7 @@ namespace RALMEREL
         /// </summary>
         public GameObject AddEmptyObject(string _name = "Part")
         {
-            GameObject obj = new GameObject(_name);
-            return obj;
+            return new GameObject(_name);
         }
 
         /// <summary>
@@ -1018,8 +1005,7 @@ namespace RALMEREL
         /// </summary>
         public GameObject AddEmptyGameObject(string _name = "Part")
         {
-            GameObject obj = new GameObject(_name);
-            return obj;
+            return new GameObject(_name);
         }
 
         /// <summary>

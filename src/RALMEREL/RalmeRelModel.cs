@@ -21,9 +21,7 @@ namespace RALMEREL
     public GG_JSON LoadJSON(string json_data){
       // The string is treated as JSON text, not fetched; a malformed document makes JsonConvert
       // throw here.
-      GG_JSON G = JsonConvert.DeserializeObject<GG_JSON>(ProcessJSON(json_data));
-      
-      return G;
+      return JsonConvert.DeserializeObject<GG_JSON>(ProcessJSON(json_data));
     }
     // GameObject
     public GameObject Load(GG_JSON _JSON){
@@ -162,8 +160,7 @@ namespace RALMEREL
     //  JSON from WEB.
     private string ProcessJSON(string jsonData){
       // A null replacement makes string.Replace delete every "none" token, quotes included.
-      string check = jsonData.Replace("\"none\"", null);
-      return check;
+      return jsonData.Replace("\"none\"", null);
     }
     
     /*  POSITION
@@ -173,7 +170,6 @@ namespace RALMEREL
       // The anchor must have at least three comma-separated numbers, or indexing or float.Parse
       // throws.
       string[] _array = model.anchor.Split(',');
-      string _axis    = model.axis;
       string _name    = "Wardrobe";
       string x     = _array[0];
       string y     = _array[1];
@@ -181,9 +177,6 @@ namespace RALMEREL
       float _x     = float.Parse(x, CultureInfo.InvariantCulture);
       float _y     = float.Parse(y, CultureInfo.InvariantCulture);
       float _z     = float.Parse(z, CultureInfo.InvariantCulture);
-      float width  = model.width;
-      float height = model.height;
-      float depth  = model.depth;
       Vector3 _anchor = new Vector3(_x,_y,_z);
       
       GameObject wardrobe = new GameObject(_name);
