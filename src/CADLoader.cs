@@ -126,13 +126,13 @@ public class CADLoader : MonoBehaviour {
     }
 
     public Vector2 V3ToV25(Vector3 point) {
-        float senstivity = 100f;
-        Vector2 _image = new UnityEngine.Vector2(590 * 2, 420 * 2);
+        float scale = 100f;
+        Vector2 frame = new UnityEngine.Vector2(590 * 2, 420 * 2);
         Vector2 cs = Camera.main.WorldToScreenPoint(point);
-        cs /= senstivity;
+        cs /= scale;
         cs = new Vector2(
-            cs.x * senstivity - _image.x / 2f,
-            cs.y * senstivity - _image.y / 2f
+            cs.x * scale - frame.x / 2f,
+            cs.y * scale - frame.y / 2f
             );
         return cs;
 
@@ -302,7 +302,7 @@ public class CADLoader : MonoBehaviour {
         var st_point = start.GetComponent<CAD_Profile>();
         if (st_point) {
             var points = st_point.myPointsDatas;
-            float diffrence = 0.0125f;
+            float increment = 0.0125f;
             string Extra = "extra";
             foreach (var point in points) {
                 var look_point = point.LookingPoint;
@@ -315,19 +315,19 @@ public class CADLoader : MonoBehaviour {
                 var _end = points_reset[1];
                 switch (axis) {
                     case "x": {
-                            add.x = diffrence;
+                            add.x = increment;
                             i = _start.transform.localPosition.x;
                             end = _end.transform.localPosition.x;
                         }
                         break;
                     case "y": {
-                            add.y = diffrence;
+                            add.y = increment;
                             i = _start.transform.localPosition.y;
                             end = _end.transform.localPosition.y;
                         }
                         break;
                     default: {
-                            add.z = diffrence;
+                            add.z = increment;
                             i = _start.transform.localPosition.z;
                             end = _end.transform.localPosition.z;
                             break;
@@ -346,7 +346,7 @@ public class CADLoader : MonoBehaviour {
                     tempList.Add(empty);
 
                     sum += add;
-                    i += diffrence;
+                    i += increment;
                     operations.Extras.Add(empty.transform);
                 }
 

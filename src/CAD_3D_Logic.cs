@@ -159,16 +159,16 @@ public class CAD_3D_Logic : MonoBehaviour
     }
     /// <summary>
     /// Converts a world point to screen pixels with the origin moved to the middle of a 1180 by 840
-    /// area. Dividing and then multiplying by Zvalue cancels out, so a screen point (700, 500)
+    /// area. Dividing and then multiplying by scale cancels out, so a screen point (700, 500)
     /// becomes (110, 80).
     /// </summary>
     public Vector2 V3ToV25(Vector3 point)
     {
-        float Zvalue = 100;
-        Vector2 pixelSize = new(1180, 840);
+        float scale = 100;
+        Vector2 frame = new(1180, 840);
         Vector2 V2Point = CADVariables.lookingPoints._3DCamera.WorldToScreenPoint(point);
-        V2Point /= Zvalue;
-        V2Point = new Vector2(V2Point.x * Zvalue - pixelSize.x / 2, V2Point.y * Zvalue - pixelSize.y / 2);
+        V2Point /= scale;
+        V2Point = new Vector2(V2Point.x * scale - frame.x / 2, V2Point.y * scale - frame.y / 2);
         return V2Point;
     }
     /// <summary>
@@ -193,8 +193,8 @@ public class CAD_3D_Logic : MonoBehaviour
         {
             foreach (var t in s.Series)
             {
-                var pwd = t.GetComponent<CAD_Profile>().myPointsDatas;
-                foreach(var p_now in pwd)
+                var pointsDatas = t.GetComponent<CAD_Profile>().myPointsDatas;
+                foreach(var p_now in pointsDatas)
                 {
                     foreach(var _series in p_now.Series)
                     {
@@ -213,8 +213,8 @@ public class CAD_3D_Logic : MonoBehaviour
             for (int i = 0; i < s.Series.Count; i++)
             {
                 var t = s.Series[i];
-                var pwd = t.GetComponent<CAD_Profile>().myPointsDatas;
-                foreach (var p_now in pwd)
+                var pointsDatas = t.GetComponent<CAD_Profile>().myPointsDatas;
+                foreach (var p_now in pointsDatas)
                 {
                     foreach (var _series in p_now.Series)
                     {
@@ -418,29 +418,29 @@ public class CAD_3D_Logic : MonoBehaviour
                 var axis = getAxis(point.difference);
                 float start_pos = 0f;
                 float end_pos;
-                Vector3 point_size = Vector3.zero;
+                Vector3 incrementVector = Vector3.zero;
                 var align = AlignPoints(start, end, axis);
                 var start_t = align[0];
                 var end_t = align[1];
                 switch (axis)
                 {
                     case "x":
-                        point_size.x = length;
+                        incrementVector.x = length;
                         start_pos = start_t.transform.localPosition.x;
                         end_pos = end_t.transform.localPosition.x;
                         break;
                     case "y":
-                        point_size.y = length;
+                        incrementVector.y = length;
                         start_pos = start_t.transform.localPosition.y;
                         end_pos = end_t.transform.localPosition.y;
                         break;
                     default:
-                        point_size.z = length;
+                        incrementVector.z = length;
                         start_pos = start_t.transform.localPosition.z;
                         end_pos = end_t.transform.localPosition.z;
                         break;
                 }
-                Vector3 n_pos = start_t.transform.localPosition + point_size;
+                Vector3 n_pos = start_t.transform.localPosition + incrementVector;
                 List<GameObject> c = new();
                 // From 0 to 0.05 this makes extras at 0.0125, 0.025, 0.0375 and 0.05, so the last
                 // lands on or just past the far end; rounding in the running sums can add or drop
@@ -459,7 +459,7 @@ public class CAD_3D_Logic : MonoBehaviour
                     // coordinates; the last argument is true here and false for vertices.
                     e.AddComponent<CAD_Profile>().SetProfile(n_pos, CADVariables.lookingPoints._3DCamera, true);
                     c.Add(e);
-                    n_pos = n_pos + point_size;
+                    n_pos = n_pos + incrementVector;
                     start_pos = start_pos + length;
                     CADVariables._3D_operations.Extras.Add(e.transform);
                 }
@@ -549,28 +549,28 @@ public class CAD_3D_Logic : MonoBehaviour
     {
         Mesh plank_mesh = plank.GetComponent<MeshFilter>().sharedMesh;
         List<Vector3> vertices = new();
-        List<Transform> v3ss = new();
+        List<Transform> currentVertices = new();
         foreach (var v3 in plank_mesh.vertices)
         {
             // Mesh vertices repeat where triangles meet; List.Contains compares exact Vector3
             // values, so only identical positions merge.
             if (!vertices.Contains(v3))
             {
-                GameObject pwd = new("vertex");
-                pwd.transform.parent = plank;
-                pwd.transform.localPosition = v3;
+                GameObject vertex = new("vertex");
+                vertex.transform.parent = plank;
+                vertex.transform.localPosition = v3;
                 vertices.Add(v3);
-                v3ss.Add(pwd.transform);
-                pwd.AddComponent<CAD_Profile>().SetProfile(v3, CADVariables.lookingPoints._3DCamera, false);
+                currentVertices.Add(vertex.transform);
+                vertex.AddComponent<CAD_Profile>().SetProfile(v3, CADVariables.lookingPoints._3DCamera, false);
             }
         }
-        CADSeries x = new() { Series = v3ss };
+        CADSeries x = new() { Series = currentVertices };
         CADVariables._3D_operations.series.Add(x);
-        v3ss.ForEach(p_now =>
+        currentVertices.ForEach(p_now =>
         {
             CADVariables._3D_operations.Vertices.Add(p_now);
         });
-        StartCoroutine(FindLookingPoints(v3ss));
+        StartCoroutine(FindLookingPoints(currentVertices));
         yield return null;
     }
     /// <summary>

@@ -798,16 +798,16 @@ namespace RALMEREL
 
         private GameObject getFrame(List<GameObject> doorFrames, string name)
         {
-            GameObject GameObject = null;
-            foreach (GameObject GameObject1 in doorFrames)
+            GameObject frame = null;
+            foreach (GameObject doorFrame in doorFrames)
             {
-                if (GameObject1.name.Contains(name))
+                if (doorFrame.name.Contains(name))
                 {
-                    GameObject = GameObject1;
+                    frame = doorFrame;
                     break;
                 }
             }
-            return GameObject;
+            return frame;
         }
 
         /// <summary>
